@@ -79,6 +79,7 @@ public class Game : MonoBehaviour
         m_ui.m_gameUI.ShowFireBar(m_fire.IsFire() || m_fire.IsAccFire(), m_fire.IsFire() ? Color.red : Color.white);
 
         m_ui.m_gameUI.ShowWarningFire(m_fire.IsFire() && m_fire.GetFill() < 0.2f);
+        m_ui.m_gameUI.SetScoreColor(m_fire.IsFire() ? Color.red : Color.white, m_fire.IsFire());
 
         // Drops the gun's fire look as soon as combo fire ends, even when no brick is hit to
         // trigger the switch in onBrickCrash.
