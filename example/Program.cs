@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The host: builds the scene and plays it from commands typed one a line, printing what the
-/// screen shows after each (and after each second of a wait).
+/// screen shows after each (and after each half second of a wait).
 /// </summary>
 public static class Program
 {
@@ -30,7 +30,7 @@ public static class Program
                     int frames = (int)Math.Round(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) / FrameTime);
                     for(int i = 1; i < frames; i++) {
                         Engine.Tick(FrameTime);
-                        if(i % 60 == 0)
+                        if(i % 30 == 0)
                             Console.WriteLine(Scene.Status());
                     }
                     if(frames > 0)

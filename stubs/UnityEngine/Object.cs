@@ -121,7 +121,7 @@ public class Component : Object
     public T GetComponent<T>() where T : class { return m_gameObject.GetComponent<T>(); }
 }
 
-public class Transform : Component
+public class Transform : Component, IEnumerable
 {
     internal Transform m_parent;
     internal List<Transform> m_children = new List<Transform>();
