@@ -194,4 +194,269 @@ public class GameTests
         Wait(0.5f);
         Assert.Equal(0, Balls());
     }
+
+    // J7
+    [Fact]
+    public void ContinueResumesTheTowerAndRestartRebuildsTheStage() {
+        Restart(2);
+        ClearTower();
+        Platform tower = Platforms()[1];
+        int figures = Figures(tower).Count;
+        PlayToCrash();
+        Assert.Contains("game over (continue, restart)", Scene.Status());
+
+        UIProc.Instance.onContinueClick();
+        Assert.DoesNotContain("game over", Scene.Status());
+        Assert.Same(tower, Platforms()[1]);
+        Assert.Equal(figures, Figures(tower).Count);
+        Game.Instance.onClick(true);
+        Wait(0.1f);
+        Assert.Equal(1, Balls());
+
+        UIProc.Instance.onRestartClick();
+        Wait(Frame);
+        Assert.DoesNotContain(tower, Platforms());
+        Assert.Equal(2, Platforms().Count);
+        Assert.Contains("dots *o | main menu", Scene.Status());
+    }
+
+    // J8
+    [Fact]
+    public void BrokenJewelsLeadToTheNextPlatformAndFinishTheStage() {
+        Wait(1.5f);
+        ClearTower();
+        var platforms = Platforms();
+        Assert.Contains("EVENT LEVEL_COMPL day=0 level=1", m_out.ToString());
+        Assert.Contains("| 2 [0.00] 3 | score 44 | dots ** |", Scene.Status());
+        Assert.Equal(platforms[1].GetGunPoint().position, Gun.transform.position);
+        Assert.Equal(30, Figures(platforms[1]).Count);
+        Assert.True(platforms[0].m_road.GetFinishObj().GetComponent<ParticleSystem>().isPlaying);
+
+        ClearTower();
+        Assert.Equal(0, platforms[1].m_road.GetFinishObj().GetComponent<JewelBig>().m_health);
+        Assert.True(platforms[1].m_finishParts.isPlaying);
+        Assert.Contains("win: LEVEL 1 completed", Scene.Status());
+        Assert.Contains("EVENT STAGE_COMPL day=0 stage=1 skin=0", m_out.ToString());
+        Assert.Equal(2, Stats.Instance.stage);
+        Assert.Equal(2, Stats.Instance.level);
+    }
+
+    // J9
+    [Fact]
+    public void AdMutesSoundAndVibrationThenRestoresTheSavedChoices() {
+        ADs._AdShown(false);
+        Assert.EndsWith("sound off, vibration off", Scene.Status());
+        Wait(1.5f);
+        int pulses = Vibro.Pulses;
+        Game.Instance.onClick(true);
+        Wait(0.5f);
+        Assert.Equal(pulses, Vibro.Pulses);
+
+        Stats.Instance.muteSFX = true;
+        ADs._AdHidden(false);
+        Assert.EndsWith("sound off, vibration on", Scene.Status());
+    }
+
+    // J10
+    [Fact]
+    public void HudAnimatesTheFlyTextAndEasesTheFireRing() {
+        Hud.ShowFlyText("NEAR MISS !");
+        Wait(0.1f);
+        Assert.Equal(1f, Hud.m_txtFly.color.a, 2);
+        Assert.Equal(1.1f, Hud.m_txtFly.transform.localScale.x, 2);
+        Wait(0.5f);
+        Assert.Contains("fly \"NEAR MISS !\"", Scene.Status());
+        Wait(0.4f);
+        Assert.Equal(0f, Hud.m_txtFly.color.a);
+
+        Wait(1.5f);
+        Game.Instance.onClick(true);
+        Wait(1f, () => Hud.m_circleBar.activeSelf);
+        var (ring, fill) = (new List<float>(), new List<float>());
+        for(int i = 0; i < 4; i++, Wait(Frame)) {
+            ring.Add(Hud.m_imgCircleBar.fillAmount);
+            fill.Add(Fire.GetFill());
+        }
+        Assert.Equal(0f, ring[1]);
+        Assert.Equal(fill[1] / 2, ring[2], 0.01f);
+        Assert.Equal((ring[2] + fill[2]) / 2, ring[3], 0.01f);
+    }
+
+    // J11
+    [Fact]
+    public void FlagOnTheLastPlatformSwaysFacingTheCamera() {
+        Game.Instance.GetComponent<PlatformCountMan>().m_counts = new List<int> { 1 };
+        Restart(1);
+        var flag = Platforms()[0].m_road.GetFinishObj().GetComponent<Flag>();
+        for(int i = 0; i < 2; i++, Wait(0.3f)) {
+            float sway = Mathf.Sin(Time.time) * Mathf.Abs(Mathf.Cos(Time.time * 3f) * 0.3f);
+            Assert.Equal(sway, flag.m_flag.transform.rotation.ToEuler().y, 3);
+        }
+    }
+
+    // J12
+    [Fact]
+    public void BallsLeaveInkDotsThatFadeAndGo() {
+        Gun.m_prefBall.GetComponent<Ball>().m_bounceAngle = 0;
+        Restart(3);
+        PlayToCrash();
+        var dots = Find<InqDot>(Platforms()[0].transform);
+        Assert.NotEmpty(dots);
+        Color ball = SkinMan.Instance.GetSkin(1).colBall;
+        Wait(10f);
+        Color c = dots[0].GetComponent<MeshRenderer>().material.GetColor("_Color");
+        Assert.Equal((ball.r, ball.g, ball.b), (c.r, c.g, c.b));
+        Assert.InRange(c.a, 0.3f, 0.65f);
+        Wait(16f);
+        Assert.Empty(Find<InqDot>(Platforms()[0].transform));
+    }
+
+    // J13
+    [Fact]
+    public void ConfigsPickTheirEntries() {
+        var config = Game.Instance.GetComponent<RoadConfig>();
+        Assert.NotNull(config.GetLevel(1));
+        Assert.Null(config.GetLevel(2));
+        Assert.Null(config.GetLevel(-1));
+
+        Directory.CreateDirectory("Assets/Resources");
+        File.WriteAllText("Assets/Resources/levels.json", "{\"levels\":[{\"numCars\":9}]}");
+        var loaded = new GameObject("Config").AddComponent<RoadConfig>();
+        Directory.Delete("Assets", true);
+        Assert.Equal(9, loaded.GetLevel(0).numCars);
+        Assert.Null(loaded.GetLevel(1));
+
+        var parts = Game.Instance.m_prefPlatform.GetComponent<RoadParts>();
+        Assert.Same(parts.m_listParts[0], parts.GetPart(99));
+        Assert.Same(parts.m_listParts[0], parts.GetPart(-1));
+        Assert.Same(SkinMan.Instance.GetSkin(1), SkinMan.Instance.GetSkin(3));
+        Assert.NotSame(SkinMan.Instance.GetSkin(1), SkinMan.Instance.GetSkin(2));
+    }
+
+    // J14
+    [Fact]
+    public void StagePointsUnlockTheNextSkin() {
+        SkinUnlockSys.Instance.m_skinCost = 50;
+        Wait(1.5f);
+        ClearTower();
+        ClearTower();
+        Assert.Equal(1, Stats.Instance.skin);
+        Assert.Equal(38, Stats.Instance.GetParamInt("skin_points", 0));
+    }
+
+    // J15
+    [Fact]
+    public void ProgressOutlivesTheProgram() {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        string Run(string input) {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", typeof(Scene).Assembly.Location) {
+                WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using var program = System.Diagnostics.Process.Start(start);
+            program.StandardInput.Write(input);
+            program.StandardInput.Close();
+            return program.StandardOutput.ReadToEnd();
+        }
+        Assert.Contains("win: LEVEL 1 completed", Run("wait 2\npress\nwait 8\nrelease\npress\nwait 8\n"));
+        Assert.StartsWith("EVENT STAGE_START day=0 stage=2", Run(""));
+        Assert.Contains("| LEVEL 2 | 2 [0.00] 3 | score 88 | dots *oo | main menu", Run(""));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void LevelsTakeThreeToAnEntryThenLoopWithGrowingLength() {
+        var platform = Platforms()[0];
+        foreach(var (level, length) in new[] { (2, 30), (3, 40), (5, 40), (6, 80), (26, 100), (300, 150) }) {
+            platform.Build(level, SkinMan.Instance.GetSkin(1), null);
+            Assert.Equal(length, platform.NumBricks);
+        }
+
+        Builder.m_seetingsLoop[0].fillMain = Builder.m_seetingsLoop[0].sectorFill = 100;
+        platform.Build(6, SkinMan.Instance.GetSkin(1), null);
+        Wait(Frame);
+        var walls = Figures(platform).ConvertAll(f => f.Cast<Transform>().Count(f.GetComponent<Figure>().IsWall));
+        Assert.Contains(7, walls);
+        Assert.DoesNotContain(8, walls);
+    }
+
+    [Fact]
+    public void GunWaitsLongerAfterItsFirstBall() {
+        Wait(1.5f);
+        var shots = new List<float>();
+        var seen = new HashSet<Transform>();
+        Game.Instance.onClick(true);
+        for(int i = 0; i < 400; i++) {
+            Engine.Tick(0.001f);
+            foreach(Transform ball in Gun.m_balls.transform)
+                if(seen.Add(ball))
+                    shots.Add(Time.time);
+        }
+        Assert.Equal(0.16f, shots[1] - shots[0], 0.002f);
+        Assert.Equal(0.1f, shots[2] - shots[1], 0.002f);
+        Assert.Equal(0.1f, shots[3] - shots[2], 0.002f);
+    }
+
+    [Fact]
+    public void ContinueNeedsTenBricksOnTheFirstPlatform() {
+        Gun.m_prefBall.GetComponent<Ball>().m_bounceAngle = 0;
+        RoadSettings walls = Builder.m_settings[1];
+        (walls.startEmpty, walls.fillMain, walls.sectorFill) = (0, 90, 90);
+        Restart(3);
+        PlayToCrash();
+        Assert.Contains("game over (restart)", Scene.Status());
+
+        walls.startEmpty = 10;
+        UIProc.Instance.onRestartClick();
+        Wait(1.6f);
+        PlayToCrash();
+        Assert.Contains("game over (continue, restart)", Scene.Status());
+    }
+
+    [Fact]
+    public void StageAddsThePlatformsPassedAndAsksForARatingOnce() {
+        Builder.m_selectLevel = 0;
+        Stats.Instance.stage = 2;
+        Restart(7);
+        for(int i = 0; i < 3; i++)
+            ClearTower();
+        Assert.Equal(9, Stats.Instance.level);
+        Assert.Equal(9, Stats.Instance.GetParamInt("rate_showed", 0));
+
+        UIProc.Instance.onRestartClick();
+        Game.Instance.onFinish();
+        Assert.Equal(2, m_out.ToString().Split("RATE IN APP").Length);
+    }
+
+    [Fact]
+    public void BannerShowsFromTheRemoteLevel() {
+        Restart(9);
+        Assert.False(ADs.HasBanner());
+        Restart(10);
+        Assert.True(ADs.HasBanner());
+    }
+
+    [Fact]
+    public void EffectsRunInTurnAndParallelOnesWithTheNext() {
+        var obj = new GameObject("Fx");
+        var fx = obj.AddComponent<EffectProc>();
+        fx.AddEffect(new FxScaleTo(Vector3.one * 2, 0.5f, true));
+        fx.AddEffect(new FxMoveTo(Vector3.up, true, 0.5f));
+        fx.AddEffect(new Effect(0.5f));
+        fx.AddEffect(new FxScale(2f, 3f, 0.5f));
+        Wait(0.25f);
+        Assert.Equal(1.5f, obj.transform.localScale.x, 0.05f);
+        Assert.Equal(0.5f, obj.transform.localPosition.y, 0.05f);
+        Wait(0.5f);
+        Assert.Equal(2f, obj.transform.localScale.x);
+        Wait(0.5f);
+        Assert.Equal(2.5f, obj.transform.localScale.x, 0.05f);
+        Wait(0.3f);
+        Assert.False(fx.HasEffects());
+    }
+
+    [Fact]
+    public void BestScoresKeepTheLargerValue() {
+        Stats.Instance.bestScores = 20;
+        Stats.Instance.bestScores = 5;
+        Assert.Equal(20, Stats.Instance.bestScores);
+    }
 }
