@@ -19,7 +19,7 @@ public static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if(words.Length == 0)
                 continue;
-            switch(words[0] + (words.Length > 1 && words[0] == "ad" ? " " + words[1] : "")) {
+            switch(words[0] == "wait" ? "wait" : string.Join(" ", words)) {
                 case "press": Game.Instance.onClick(true); break;
                 case "release": Game.Instance.onClick(false); break;
                 case "continue": UIProc.Instance.onContinueClick(); break;
