@@ -172,6 +172,7 @@ public class Behaviour : Component
 
 public class MonoBehaviour : Behaviour
 {
+    static readonly Dictionary<(System.Type, string), MethodInfo> s_methods = new Dictionary<(System.Type, string), MethodInfo>();
     bool m_awoken;
     internal bool m_started;
 
@@ -189,7 +190,9 @@ public class MonoBehaviour : Behaviour
     // The engine's messages are found by name, private ones too.
     internal void Call(string method, params object[] args)
     {
-        var info = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var key = (GetType(), method);
+        if (!s_methods.TryGetValue(key, out var info))
+            s_methods[key] = info = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         info?.Invoke(this, info.GetParameters().Length == 0 ? null : args);
     }
 
@@ -249,6 +252,7 @@ public static class Engine
             destroy.obj.transform.SetParent(null, false);
             destroy.obj.DestroyTree();
         }
-        s_all.RemoveAll(c => c.m_destroyed);
+        if (destroys.Count > 0)
+            s_all.RemoveAll(c => c.m_destroyed);
     }
 }
