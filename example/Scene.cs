@@ -217,7 +217,7 @@ public static class Scene
         if(ui.m_mainMenu.activeSelf)
             line += " | main menu";
         if(ui.m_gameOver.activeSelf)
-            line += " | game over (" + (ui.m_btnContinue.activeSelf ? "continue, " : "") + "restart)";
+            line += " | game over (" + (ui.m_btnContinue.activeSelf ? "continue, " : "") + "restart), score " + ui.m_txtGameOverScores.text;
         if(ui.m_win.activeSelf)
             line += " | win: " + ui.m_txtWinStage.text + " completed";
         if(ui.m_rateUS.activeSelf)

@@ -20,15 +20,6 @@ public class Game : MonoBehaviour
     public Gun m_gun;
     public BGColor m_bg;
 
-    /// <summary>
-    /// The singleton is set from the constructor, so Instance exists before Awake; the last
-    /// constructed Game wins.
-    /// </summary>
-    private Game()
-    {
-        _instance = this;
-    }
-
     private Platform m_platform;
     private FireBallProc m_fire;
 
@@ -45,6 +36,7 @@ public class Game : MonoBehaviour
     private bool m_gameOver;
 
     private void Awake() {
+        _instance = this;
         m_fire = GetComponent<FireBallProc>();
     }
 
@@ -88,6 +80,9 @@ public class Game : MonoBehaviour
     }
 #region Restart Total
     public void Restart() {
+        // A crashed run's points stay on the game-over screen and through Continue.
+        if(m_gameOver)
+            Stats.Instance.scores = 0;
         m_currSkin = SkinMan.Instance.GetSkin(Stats.Instance.stage);
 
         int count = GetComponent<PlatformCountMan>().GetCountPlatforms(Stats.Instance.stage);
@@ -257,7 +252,6 @@ public class Game : MonoBehaviour
         m_gun.Reset();
 
         Stats.Instance.bestScores = Stats.Instance.scores;
-        Stats.Instance.scores = 0;
 
         Analytics.SendEvent("LEVEL_FAIL", "day", Stats.Instance.DaysFromStart(), 
             "level", Stats.Instance.level, "skin", Stats.Instance.skin);
@@ -285,15 +279,15 @@ public class Game : MonoBehaviour
 
             Analytics.SendEvent("STAGE_COMPL", "day", Stats.Instance.DaysFromStart(), 
                 "stage", Stats.Instance.stage, "skin", Stats.Instance.skin);
-            YaMetrica.SendEvent ("stage_finish", "stage", Stats.Instance.level, 
+            YaMetrica.SendEvent ("stage_finish", "stage", Stats.Instance.stage, 
                 "result", "win", "skin", Stats.Instance.skin);
             
             SkinUnlockSys.Instance.LevelCompleted(Stats.Instance.level);
             
             Stats.Instance.stage++;
-            // The saved level advances by the platforms passed beyond the first, read before
-            // m_currPlatform is reset by the next Restart.
-            Stats.Instance.level += m_currPlatform;
+            // The saved level advances by the platforms played, read before m_currPlatform is
+            // reset by the next Restart.
+            Stats.Instance.level += m_currPlatform + 1;
 
             // rate_showed stores the level where the prompt appeared, so any non-zero value
             // suppresses it for good.

@@ -45,6 +45,8 @@ public class RoadBuilder : MonoBehaviour {
         foreach (Transform child in m_objCore.transform) {
             Destroy(child.gameObject);
         }
+        // Destroy waits for the frame end; detached, the old blocks no longer lead the new ones.
+        m_objCore.transform.DetachChildren();
     }
 
     public int Build(int iLevel, Skin skin, GameObject shape, GameObject finishPref) {
@@ -207,7 +209,7 @@ public class RoadBuilder : MonoBehaviour {
             }
 
             int nIgnore = nStart;
-            for(int i = 0; i < 10 && (nStart == nIgnore || ((nIgnore == nStart + 1 || nIgnore == nStart - 1))); nIgnore = Random.Range(0, list.Count), i++);
+            for(int i = 0; i < 10 && (nStart == nIgnore || ((nIgnore == nStart + 1 || nIgnore == nStart - 1))); nIgnore = Random.Range(0, count), i++);
 
             list[nIgnore] = 0;
         }

@@ -7,7 +7,7 @@ public class SkinMan : MonoBehaviour {
         get { return _instance; }
     }
 
-    SkinMan() {
+    void Awake() {
         _instance = this;
     }
 

@@ -9,7 +9,7 @@ public class SkinUnlockSys : MonoBehaviour {
         get { return _instance; }
     }
 
-    SkinUnlockSys() {
+    void Awake() {
         _instance = this;
     }
 

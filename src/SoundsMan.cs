@@ -7,15 +7,12 @@ using UnityEngine;
 public class SoundsMan : MonoBehaviour {
     private static SoundsMan _instance;
 
-    SoundsMan() {
-        _instance = this;
-    }
-
     public List<AudioClip> m_clips = new List<AudioClip>();
 
     AudioSource m_source;
 
     void Awake() {
+        _instance = this;
         m_source = GetComponent<AudioSource>();
         m_source.mute = Stats.Instance.muteSFX;
     }

@@ -10,7 +10,7 @@ public class UIProc : MonoBehaviour {
         get { return _instance; }
     }
 
-    UIProc() {
+    void Awake() {
         _instance = this;
     }
 

@@ -187,12 +187,13 @@ public class GameTests
         Assert.True(PlayToCrash());
 
         Assert.Contains("EVENT LEVEL_FAIL", m_out.ToString());
-        Assert.Equal(0, Stats.Instance.scores);
         Assert.True(Stats.Instance.bestScores > 7);
-        Assert.Matches("game over \\((continue, )?restart\\)", Scene.Status());
+        Assert.Matches("game over \\((continue, )?restart\\), score " + Stats.Instance.bestScores, Scene.Status());
         Game.Instance.onClick(true);
         Wait(0.5f);
         Assert.Equal(0, Balls());
+        UIProc.Instance.onRestartClick();
+        Assert.Equal(0, Stats.Instance.scores);
     }
 
     // J7
@@ -238,7 +239,7 @@ public class GameTests
         Assert.Contains("win: LEVEL 1 completed", Scene.Status());
         Assert.Contains("EVENT STAGE_COMPL day=0 stage=1 skin=0", m_out.ToString());
         Assert.Equal(2, Stats.Instance.stage);
-        Assert.Equal(2, Stats.Instance.level);
+        Assert.Equal(3, Stats.Instance.level);
     }
 
     // J9
@@ -358,7 +359,7 @@ public class GameTests
         }
         Assert.Contains("win: LEVEL 1 completed", Run("wait 2\npress\nwait 8\nrelease\npress\nwait 8\n"));
         Assert.StartsWith("EVENT STAGE_START day=0 stage=2", Run(""));
-        Assert.Contains("| LEVEL 2 | 2 [0.00] 3 | score 88 | dots *oo | main menu", Run(""));
+        Assert.Contains("| LEVEL 2 | 3 [0.00] 4 | score 88 | dots *oo | main menu", Run(""));
         Directory.Delete(dir, true);
     }
 
@@ -368,6 +369,8 @@ public class GameTests
         foreach(var (level, length) in new[] { (2, 30), (3, 40), (5, 40), (6, 80), (26, 100), (300, 150) }) {
             platform.Build(level, SkinMan.Instance.GetSkin(1), null);
             Assert.Equal(length, platform.NumBricks);
+            Wait(Frame);
+            Assert.True(Figures(platform)[0].GetComponent<EffectProc>().HasEffects());
         }
 
         Builder.m_seetingsLoop[0].fillMain = Builder.m_seetingsLoop[0].sectorFill = 100;
@@ -415,7 +418,7 @@ public class GameTests
     public void StageAddsThePlatformsPassedAndAsksForARatingOnce() {
         Builder.m_selectLevel = 0;
         Stats.Instance.stage = 2;
-        Restart(7);
+        Restart(6);
         for(int i = 0; i < 3; i++)
             ClearTower();
         Assert.Equal(9, Stats.Instance.level);

@@ -135,6 +135,7 @@ public class Transform : Component, IEnumerable
     public Transform GetChild(int i) { return m_children[i]; }
     public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     public Vector3 forward { get { return rotation * Vector3.forward; } }
+    public void DetachChildren() { foreach (var child in m_children.ToArray()) child.SetParent(null); }
 
     Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
 
