@@ -138,17 +138,17 @@ public class Game : MonoBehaviour
         ClearPlatforms();
 
         Transform nextPoint = null;
-        Platform decPlatform = null;
+        Platform prevPlatform = null;
 
         for(int i = 0; i < numPlatforms; i++) {
             var objPlatform = GameObject.Instantiate(m_prefPlatform, transform);
             objPlatform.transform.position = Vector3.zero;
 
             var platform = objPlatform.GetComponent<Platform>();
-            if(decPlatform != null)
-                decPlatform.NextPlatform = platform;
+            if(prevPlatform != null)
+                prevPlatform.NextPlatform = platform;
             
-            decPlatform = platform;
+            prevPlatform = platform;
 
             if(i > 0 && nextPoint != null) {
                 objPlatform.transform.position = nextPoint.position;

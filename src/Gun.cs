@@ -68,9 +68,9 @@ public class Gun : MonoBehaviour {
 
     void BornBall() {
         // worldPositionStays false makes the later localPosition relative to m_balls.
-        GameObject goT = Instantiate(m_fireMode ? m_prefFireBall : m_prefBall, m_balls.transform, false);
+        GameObject objBall = Instantiate(m_fireMode ? m_prefFireBall : m_prefBall, m_balls.transform, false);
 
-        Ball b = goT.GetComponent<Ball>();
+        Ball b = objBall.GetComponent<Ball>();
         b.SetFireMode(m_fireMode);
         if (m_fireMode)
         {
@@ -79,9 +79,9 @@ public class Gun : MonoBehaviour {
                 SoundsMan.Play("fire_gun");
         }
         b.SetColor(m_ballColor);
-        goT.transform.localPosition = Vector3.forward * 0.6f;
+        objBall.transform.localPosition = Vector3.forward * 0.6f;
 
-        Rigidbody rb = goT.GetComponent<Rigidbody>();
+        Rigidbody rb = objBall.GetComponent<Rigidbody>();
         // This is a unit vector, so the ball's speed equals m_shootForce.
         Vector3 v = transform.rotation * Vector3.forward;
         rb.velocity = v * m_shootForce;
