@@ -362,7 +362,7 @@ public class Game : MonoBehaviour
 
         // Progress is bricks killed over the platform's brick count; numBricks of zero would give
         // an infinite or NaN fill.
-        m_ui.m_gameUI.UpdateUI(Stats.Instance.level + m_currPlatform, (float)m_numKilled / (float)numBricks, Stats.Instance.scores);
+        m_ui.m_gameUI.UpdateUI(Stats.Instance.level + m_currPlatform, (float)m_numKilled / numBricks, Stats.Instance.scores);
 
         m_platform.Road.UpdateVisible();
         m_fire.onKillBrick();

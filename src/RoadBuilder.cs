@@ -120,12 +120,12 @@ public class RoadBuilder : MonoBehaviour {
 
         int numParts = m_currShape.GetComponent<Figure>().m_numParts;
 
-        FillArrayWall(ref m_mask, numParts, fill, (float)i / (float)fullLen);
+        FillArrayWall(ref m_mask, numParts, fill, (float)i / fullLen);
 
         int type = Random.Range(0, 3);
         for(int j = 0; j < len; j++) {
             // Colour runs from colObj1 at the top to colObj2 at the bottom block.
-            Color color = Color.Lerp(c1, c2, (float)i / (float)(fullLen - 1));
+            Color color = Color.Lerp(c1, c2, (float)i / (fullLen - 1));
             Figure fig = CreateFigure(Vector3.down * (i * m_offset), i * m_rotateStep);
             if(m_prevFigure != null)
                 m_prevFigure.m_nextFigure = fig;
@@ -221,7 +221,7 @@ public class RoadBuilder : MonoBehaviour {
         int prev = Random.seed;
         Random.seed = level;
 
-        float progress = (float)i / (float) count;
+        float progress = (float)i / count;
         float r = Random.Range(0.0f, 10);
         float f = Mathf.Sin(Random.Range(0f, Mathf.PI) + progress * Mathf.PI * r);
 
