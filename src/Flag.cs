@@ -21,7 +21,6 @@ public class Flag : MonoBehaviour {
         forward.y = 0;
         Quaternion qCam = Quaternion.FromToRotation(Vector3.right, forward);
         // Both calls work in radians, so PI / 2 adds a quarter turn.
-        Quaternion qCam2 = Quaternion.EulerAngles(0, qCam.ToEuler().y + Mathf.PI / 2 + n, 0);
-        m_flag.transform.rotation = qCam2;
+        m_flag.transform.rotation = Quaternion.EulerAngles(0, qCam.ToEuler().y + Mathf.PI / 2 + n, 0);
 	}
 }
